@@ -1,0 +1,65 @@
+using System.Runtime.CompilerServices;
+
+namespace InstallWindowsService
+{
+    /// <summary>
+    /// Vietnamese texts shown by the setup wizard: dialog messages, progress captions and the step
+    /// labels for install and update.
+    /// </summary>
+    class ErrorMessages
+    {
+        public static readonly string noPathSelected = "Chưa chọn thư mục cài đặt phần mềm!";
+        public static readonly string noScopeSelected = "Chưa chỉ định cơ sở nhân viên sẽ thay đổi mượt khẩu!";
+        /// <summary>
+        /// This and adRights end with a confirmation question on a second line, so they read as
+        /// yes/no prompts rather than plain errors.
+        /// </summary>
+        public static readonly string fileSystemRights = "Tài khoản đăng nhập không có quyền đảm bảo quyền truy cập và ghi vào ổ đĩa để lưu trữ!\nXác nhận quyền này?";        
+        public static readonly string adRights = "Tài khoản đăng nhập không đủ quyền để yêu cầu và thay đổi mật khẩu cho người dùng!\nXác nhận quyền này?";
+        public static readonly string noFunctionalModeSelected = "Chưa chỉ định chức năng: cho phép thay đổi mật khẩu của bản thân hoặc cho phép thay đổi mật khẩu tài khoản trong nhóm hoặc cả hai!";
+        public static readonly string authenticationFails = "Xác thực tài khoản không hợp lệ hoặc tài khoản không đủ quyền truy cập và thay đổi mật khẩu tài khoản được chỉ định!";
+        public static readonly string serviceDescription = "Cung cấp dịch vụ cho phép thay đổi mật khẩu của bản thân hoặc tài khoản trong nhóm trong quản trị Active Directory và Windows.";        
+        public static readonly string installedSuccessfully = "Cập nhật dịch vụ thành công!";
+        public static readonly string noGroupSelected = "Chưa chỉ định nhóm nhân viên chỉ thay đổi mượt khẩu!";
+        public static readonly string elrevanPath = "Vui lòng chỉ định đường dẫn đến thư mục ElreVan chứa thư viện UserPasswordSelfServiceCommon để sao chép tập tin?";        
+        public static readonly string noProgramDirectory = "Vui lòng chọn thư mục cài đặt trước khi hiển thị tùy chọn!";        
+        public static readonly string installationProgress="Cài đặt dịch vụ";
+        public static readonly string prepareToInstall = "Chuẩn bị cài đặt dịch vụ";
+        public static readonly string copyFiles = "Sao chép tập tin";
+        public static readonly string startService = "Khởi động dịch vụ";
+        public static readonly string savingSettings = "Lưu thiết lập dịch vụ";
+        /// <summary>
+        /// Labels for a fresh install, one per step, seven entries.
+        /// </summary>
+        public static string[] WindowsServiceInstallSteps = { "Xác thực tài khoản điều hành", 
+                                                      "Thiết lập lịch sao lưu SQLEXPRESS bằng WindowsTask", 
+                                                      "Tạo thư mục lưu trữ tập tin cài đặt", 
+                                                      "Sao chép tập tin cài đặt", 
+                                                      "Cài đặt dịch vụ", 
+                                                      "Thiết lập dịch vụ",
+                                                      "Khởi động dịch vụ"
+                                                     };
+
+        /// <summary>
+        /// The update list starts with stopping the service and has no folder-creation or settings
+        /// step. It therefore has six entries, and its positions do not line up with
+        /// WindowsServiceInstallSteps; index each array on its own.
+        /// </summary>
+        public static string[] WindowsServiceUpdateSteps = { "Dừng hoạt động dịch vụ",
+                                                      "Xác thực tài khoản điều hành", 
+                                                      "Thiết lập lịch sao lưu SQLEXPRESS bằng WindowsTask", 
+                                                      "Sao chép tập tin cài đặt", 
+                                                      "Cài đặt dịch vụ", 
+                                                      "Khởi động dịch vụ"
+                                                       
+                                                     };
+
+        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
+        public static string AlreadyExistedUser(string userName)
+        {
+            // A null userName concatenates as an empty string, so the message still builds, just
+            // without a name.
+            return "Tài khoản: " + userName + "\n Đã tồn tại trong xây dựng nghiệp vụ rồi chọn chức năng khác!";
+        }
+    }
+}
