@@ -6,6 +6,7 @@ using System.DirectoryServices;
 using System.Drawing;
 using System.Windows.Forms;
 using UserPasswordSelfServiceCommon;
+using Constants = UserPasswordSelfServiceCommon.Constants;
 
 namespace InstallWindowsService
 {

@@ -28,6 +28,56 @@ namespace InstallWindowsService
         public static readonly string copyFiles = "Sao chép tập tin";
         public static readonly string startService = "Khởi động dịch vụ";
         public static readonly string savingSettings = "Lưu thiết lập dịch vụ";
+        public static readonly string noDataStorePath = "Chưa chỉ định đường dẫn tập tin XML lưu trữ dữ liệu!";
+        // Wizard step titles.
+        public static readonly string selectElreVanTools = "Chọn chức năng cài đặt";
+        public static readonly string selectPermissionPath = "Chọn thư mục cài đặt";
+        public static readonly string selectScope = "Chọn cơ sở nhân viên";
+        public static readonly string selectDataStore = "Chọn nơi lưu trữ dữ liệu";
+        public static readonly string selectSLAccount = "Chọn tài khoản đăng nhập dịch vụ";
+        public static readonly string serviceUserLoginName = "Tài khoản đăng nhập dịch vụ";
+        public static readonly string selectGroup = "Chọn nhóm nhân viên";
+        public static readonly string installElreVan = "Cài đặt dịch vụ ElreVan";
+        // Progress texts of the install and its rollback.
+        public static readonly string creatingFolder = "Tạo thư mục lưu trữ tập tin cài đặt";
+        public static readonly string createUser = "Tạo tài khoản đăng nhập dịch vụ";
+        public static readonly string settingUserPermission = "Thiết lập quyền cho tài khoản đăng nhập dịch vụ";
+        public static readonly string createDataStore = "Tạo nơi lưu trữ dữ liệu";
+        public static readonly string copyTaskData = "Lưu thiết lập nơi lưu trữ dữ liệu";
+        public static readonly string installService = "Cài đặt dịch vụ";
+        public static readonly string startingService = "Đang khởi động dịch vụ";
+        public static readonly string createShortcut = "Tạo lối tắt";
+        public static readonly string installComplete = "Hoàn tất cài đặt";
+        public static readonly string revertingBack = "Đang hoàn tác cài đặt";
+        public static readonly string changesReverted = "Đã hoàn tác các thay đổi!";
+        public static readonly string deletingUser = "Xóa tài khoản đã tạo";
+        public static readonly string deletingCopiedFiles = "Xóa tập tin đã sao chép";
+        public static readonly string removingService = "Gỡ bỏ dịch vụ";
+        // Trace texts.
+        public static readonly string installPathElement = "Đã ghi đường dẫn cài đặt: {0}";
+        public static readonly string permissionIssueUser = "Không tạo được tài khoản hoặc thiết lập quyền";
+        public static readonly string permissionInesserviceAccount = "Đã thiết lập quyền cho tài khoản dịch vụ";
+        public static readonly string unableToChangePermissionServiceAccount = "Không thiết lập được quyền cho tài khoản dịch vụ";
+        public static readonly string tryingCreateXmlFile = "Đang tạo tập tin thiết lập máy chủ";
+        public static readonly string dataBaseXmlFileCreated = "Đã tạo tập tin thiết lập máy chủ";
+        public static readonly string dataSettingsFileCreated = "Đã tạo tập tin thiết lập lưu trữ: {0}";
+        public static readonly string windowsServiceInstalled = "Đã cài đặt dịch vụ";
+        public static readonly string serviceStarted = "Đã khởi động dịch vụ";
+        public static readonly string serviceRunning = "Dịch vụ đang chạy";
+        public static readonly string registeringManager = "Đăng ký nhóm quản lý với dịch vụ";
+        public static readonly string shortcutCreated = "Đã tạo lối tắt";
+        public static readonly string serviceInstallationFailed = "Cài đặt dịch vụ thất bại";
+        public static readonly string inCorrectCredantials = "Tài khoản hoặc mật khẩu không đúng";
+        public static readonly string unableToCopyFiles = "Không sao chép được tập tin cài đặt";
+        public static readonly string userNameNotUnique = "Tên tài khoản đã tồn tại";
+        // Remoting address of the service: prefix + machine name + port and object name.
+        public static readonly string httpLocalHost = "http://";
+        public static readonly string portNameForService = ":8765/UserManagement.rem";
+        // Start menu shortcuts.
+        public static readonly string appNameElrevanPwd = "ElreVan Password Reset Suite";
+        public static readonly string uninstallWindowsSvcTitle = "/uninstall";
+        public static readonly string icoUninstallWindowsSvc = "Uninstall.ico";
+        public static readonly string icoEditWindowsSvc = "Edit.ico";
         /// <summary>
         /// Labels for a fresh install, one per step, seven entries.
         /// </summary>
@@ -53,6 +103,12 @@ namespace InstallWindowsService
                                                       "Khởi động dịch vụ"
                                                        
                                                      };
+
+        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
+        public static string bindFailed(string detail)
+        {
+            return "Cài đặt dịch vụ thất bại! " + detail;
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         public static string AlreadyExistedUser(string userName)

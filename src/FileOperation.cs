@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.DirectoryServices;
 using UserPasswordSelfServiceCommon;
+using Constants = UserPasswordSelfServiceCommon.Constants;
 using ElreVan.Utilities;
 
 namespace InstallWindowsService

@@ -2,8 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using JiJi.Utilities;
+using ElreVan.Utilities;
 using UserPasswordSelfServiceCommon;
+using Constants = UserPasswordSelfServiceCommon.Constants;
 using WebSiteConfig;
 using System.Runtime.CompilerServices;
 
@@ -38,14 +39,14 @@ namespace InstallWindowsService
                     this.Close();
                 }
                 // An existing service only produces a warning, and loading carries on.
-                if (SecurityOperation.IsServiceInstalled(Constants.JiJiPasswordResetSuite) == true)
+                if (SecurityOperation.IsServiceInstalled(Constants.ElreVanPasswordResetSuite) == true)
                 {
-                    MessageBox.Show(Constants.ServiceAlreadyInstalled, Constants.JiJiPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Constants.ServiceAlreadyInstalled, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     Tracer.Log("Service already exists", new Object[0]);    
                 }
                 if (false == SecurityOperation.IsDomainExist())
                 {
-                    MessageBox.Show(Constants.NoActiveDirectory, Constants.JiJiPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Constants.NoActiveDirectory, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     Tracer.LogExit(new Object[] { "No Domain" });
                     this.Close();
                 }

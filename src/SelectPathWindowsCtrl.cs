@@ -6,7 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using ElreVan.Utilities;
 using UserPasswordSelfServiceCommon;
-using ElreVanUserPasswordSelfServiceInterface;
+using UserPasswordSelfServiceInterface;
 
 namespace InstallWindowsService
 {

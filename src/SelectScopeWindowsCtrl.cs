@@ -4,8 +4,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.DirectoryServices;
 using UserPasswordSelfServiceCommon;
-using JiJi.Utilities;
-using JiJi.DirectoryService;
+using Constants = UserPasswordSelfServiceCommon.Constants;
+using ElreVan.Utilities;
+using ElreVan.DirectoryService;
 using System.Security.AccessControl;
 using System.Security;
 using ActiveDs;
@@ -76,14 +77,14 @@ namespace InstallWindowsService
                 }
                 else
                 {
-                    MessageBox.Show(Constants.FromADC, Constants.JiJiPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Constants.FromADC, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return;
                 }
                 
             }
             catch
             {
-                 MessageBox.Show(Constants.WindowsServiceBaseDNButtonClickException, Constants.JiJiPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                 MessageBox.Show(Constants.WindowsServiceBaseDNButtonClickException, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                  return;
             }
             Tracer.LogExit(new object[] { });

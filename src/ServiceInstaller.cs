@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using JiJi.Utilities;
+using ElreVan.Utilities;
 using System.Security.AccessControl;
 using System.Security;
 

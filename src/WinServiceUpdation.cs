@@ -11,6 +11,7 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using UserPasswordSelfServiceCommon;
+using Constants = UserPasswordSelfServiceCommon.Constants;
 
 namespace InstallWindowsService
 {

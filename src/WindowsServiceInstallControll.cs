@@ -1,4 +1,3 @@
-using ElreVan.ElreVanSystem.Configuration.Install;
 using ElreVan.Utilities;
 using Microsoft.Win32;
 using System;
@@ -12,6 +11,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using UserPasswordSelfServiceCommon;
+using Constants = UserPasswordSelfServiceCommon.Constants;
 using UserPasswordSelfServiceInterface;
 
 namespace InstallWindowsService
@@ -20,7 +20,7 @@ namespace InstallWindowsService
     {
         #region Members
 
-        private static readonly string selectFunctionalMode = ErrorMessages.selectFunctionalMode;
+        private static readonly string selectFunctionalMode = ErrorMessages.noFunctionalModeSelected;
         private static readonly string revertingBack = ErrorMessages.revertingBack;
         private static readonly string changesReverted = ErrorMessages.changesReverted;
 
@@ -581,7 +581,7 @@ namespace InstallWindowsService
 
                     try
                     {
-                        WindowsServiceHelper.UnInstallService(Constants.ElreVanPasswordResetSuite);
+                        new ServiceInstaller().UnInstallService(Constants.ElreVanPasswordResetSuite);
                     }
                     catch (System.InvalidOperationException)
                     {
@@ -812,7 +812,7 @@ namespace InstallWindowsService
                 this.Invoke(progressDelegate, ErrorMessages.installService, stepIndex, true);
                 Thread.Sleep(600);
 
-                if (WindowsServiceHelper.InstallService(Path.Combine(copyWindowsServicePath, Constants.ElreVanPasswordSelfServiceExe), Constants.ElreVanPasswordResetSuite,
+                if (new ServiceInstaller().InstallService(Path.Combine(copyWindowsServicePath, Constants.ElreVanPasswordSelfServiceExe), Constants.ElreVanPasswordResetSuite,
                     Constants.ElreVanPasswordResetSuite, Domain + @"\" + UserName, Password, ErrorMessages.serviceDescription))
                 {
                     Tracer.Log(ErrorMessages.windowsServiceInstalled);

@@ -1,0 +1,73 @@
+// Stand-in for System.ServiceProcess.ServiceController, which Mono does not implement off
+// Windows. It works on the records of the advapi32 stand-in: the service's registry key folder
+// holds "pid" (written by StartService) and "started" (written by the service once it runs).
+using System;
+using System.IO;
+using System.ServiceProcess;
+using System.Threading;
+
+namespace InstallWindowsService
+{
+    public class ServiceController
+    {
+        private readonly string name;
+
+        public ServiceController(string name)
+        {
+            this.name = name;
+        }
+
+        private string KeyFolder
+        {
+            get
+            {
+                string registry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "/etc/mono/registry";
+                return Path.Combine(registry, "LocalMachine", "system", "controlset001", "services", name.ToLowerInvariant());
+            }
+        }
+
+        private static string ReadPid(string file)
+        {
+            return File.Exists(file) ? File.ReadAllText(file).Trim() : string.Empty;
+        }
+
+        public ServiceControllerStatus Status
+        {
+            get
+            {
+                string pid = ReadPid(Path.Combine(KeyFolder, "pid"));
+                if (pid.Length == 0 || !Directory.Exists("/proc/" + pid))
+                    return ServiceControllerStatus.Stopped;
+                return pid == ReadPid(Path.Combine(KeyFolder, "started")) ? ServiceControllerStatus.Running : ServiceControllerStatus.StartPending;
+            }
+        }
+
+        public void Start()
+        {
+            IntPtr scm = ServiceInstaller.OpenSCManager(null, null, 0x0001);
+            IntPtr service = ServiceInstaller.OpenService(scm, name, 0x0010);
+            int started = service == IntPtr.Zero ? 0 : ServiceInstaller.StartService(service, 0, null);
+            ServiceInstaller.CloseServiceHandle(scm);
+            if (started == 0)
+                throw new InvalidOperationException("Cannot start service " + name);
+        }
+
+        public void Stop()
+        {
+            string pid = ReadPid(Path.Combine(KeyFolder, "pid"));
+            if (pid.Length > 0 && Directory.Exists("/proc/" + pid))
+                System.Diagnostics.Process.GetProcessById(int.Parse(pid)).Kill();
+        }
+
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            DateTime end = DateTime.Now + timeout;
+            while (Status != desiredStatus)
+            {
+                if (DateTime.Now > end)
+                    throw new System.ServiceProcess.TimeoutException("Service " + name + " did not reach " + desiredStatus);
+                Thread.Sleep(200);
+            }
+        }
+    }
+}
