@@ -1,0 +1,84 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.Win32;
+using UserPasswordSelfServiceCommon;
+using Xunit;
+
+namespace InstallWindowsService.Tests
+{
+    public static class ServiceRecord
+    {
+        public static readonly string ServiceKey = @"SYSTEM\ControlSet001\services\" + Constants.ElreVanPasswordResetSuite;
+
+        /// <summary>
+        /// Registers the service with its ImagePath in a copy of the given folder (as an install
+        /// leaves it); returns that install folder.
+        /// </summary>
+        public static string Register(string imagePath)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ServiceKey))
+            {
+                key.SetValue("ImagePath", imagePath);
+            }
+            return Path.GetDirectoryName(Path.GetDirectoryName(imagePath));
+        }
+
+        public static void Unregister()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+        }
+    }
+
+    public class UpdaterStartTests
+    {
+        private static WinServiceUpdation Open()
+        {
+            WinServiceUpdation updater = new WinServiceUpdation();
+            updater.Show();
+            Application.DoEvents();
+            return updater;
+        }
+
+        [Fact]
+        public void TheSameVersionIsAlreadyUpdatedAndClosesTheWebInstall()
+        {
+            string setup = Assembly.GetAssembly(typeof(WinServiceUpdation)).Location;
+            string installFolder = ServiceRecord.Register(setup);
+            try
+            {
+                using (WinServiceUpdation updater = Open())
+                {
+                    Assert.Equal("WindowsServices already updated", Ui.Get<Label>(updater, "lbMessage").Text);
+                    Assert.False(Ui.Get<Button>(updater, "btUpdate").Visible);
+                }
+                XElement record = XElement.Load(Path.Combine(Constants.GetExecutingPath, Constants.installationPathXml));
+                Assert.Equal(installFolder, (string)record.Attribute(Constants.path));
+                Assert.True((bool)record.Attribute(Constants.closeWebInstall));
+            }
+            finally
+            {
+                ServiceRecord.Unregister();
+            }
+        }
+
+        [Fact]
+        public void AnOlderServiceIsOfferedTheUpdate()
+        {
+            ServiceRecord.Register(Path.Combine(Constants.GetExecutingPath, Constants.WindowsServiceFiles, Constants.ElreVanPasswordSelfServiceExe));
+            try
+            {
+                using (WinServiceUpdation updater = Open())
+                {
+                    Assert.StartsWith("Click the 'Update' button", Ui.Get<Label>(updater, "lbMessage").Text);
+                    Assert.True(Ui.Get<Button>(updater, "btUpdate").Visible);
+                }
+            }
+            finally
+            {
+                ServiceRecord.Unregister();
+            }
+        }
+    }
+}
