@@ -11,6 +11,7 @@ exec 3> /tmp/xvfb-display.$$
 Xvfb -displayfd 3 -screen 0 1024x768x24 -nolisten tcp & xvfb=$!
 for i in $(seq 1 50); do [ -s /tmp/xvfb-display.$$ ] && break; sleep 0.1; done
 export DISPLAY=":$(cat /tmp/xvfb-display.$$)"
+export LD_LIBRARY_PATH="$PWD/tests/InstallWindowsService.Tests/bin/Debug/net48"
 dotnet test tests/InstallWindowsService.Tests 2>&1 | tee /tmp/test.$$.log
 rc=${PIPESTATUS[0]}
 kill $xvfb; rm -f /tmp/xvfb-display.$$
