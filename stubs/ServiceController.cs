@@ -31,12 +31,25 @@ namespace InstallWindowsService
             return File.Exists(file) ? File.ReadAllText(file).Trim() : string.Empty;
         }
 
+        /// <summary>
+        /// A process that has ended but not been reaped (state Z) counts as gone.
+        /// </summary>
+        private static bool Alive(string pid)
+        {
+            string stat = Path.Combine("/proc", pid, "stat");
+            if (pid.Length == 0 || !File.Exists(stat))
+                return false;
+            string text = File.ReadAllText(stat);
+            char state = text[text.LastIndexOf(')') + 2];
+            return state != 'Z' && state != 'X';
+        }
+
         public ServiceControllerStatus Status
         {
             get
             {
                 string pid = ReadPid(Path.Combine(KeyFolder, "pid"));
-                if (pid.Length == 0 || !Directory.Exists("/proc/" + pid))
+                if (!Alive(pid))
                     return ServiceControllerStatus.Stopped;
                 return pid == ReadPid(Path.Combine(KeyFolder, "started")) ? ServiceControllerStatus.Running : ServiceControllerStatus.StartPending;
             }
@@ -55,7 +68,7 @@ namespace InstallWindowsService
         public void Stop()
         {
             string pid = ReadPid(Path.Combine(KeyFolder, "pid"));
-            if (pid.Length > 0 && Directory.Exists("/proc/" + pid))
+            if (Alive(pid))
                 System.Diagnostics.Process.GetProcessById(int.Parse(pid)).Kill();
         }
 

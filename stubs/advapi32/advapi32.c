@@ -154,20 +154,35 @@ void *OpenService(void *scm, const char *name, int access)
     return h;
 }
 
+/* A process that has ended but not been reaped (state Z) counts as gone. */
+static int alive(int pid)
+{
+    char file[64], stat[512];
+    snprintf(file, sizeof file, "/proc/%d/stat", pid);
+    FILE *f = fopen(file, "r");
+    if (!f) return 0;
+    size_t n = fread(stat, 1, sizeof stat - 1, f);
+    fclose(f);
+    stat[n] = 0;
+    char *end = strrchr(stat, ')');
+    return end && end[1] == ' ' && end[2] != 'Z' && end[2] != 'X';
+}
+
 static int running_pid(handle_t *h)
 {
-    char file[4200], dir[64];
+    char file[4200];
     snprintf(file, sizeof file, "%s/pid", h->folder);
     FILE *f = fopen(file, "r");
     int pid = 0;
     if (!f) return 0;
     if (fscanf(f, "%d", &pid) != 1) pid = 0;
     fclose(f);
-    snprintf(dir, sizeof dir, "/proc/%d", pid);
-    return pid > 0 && access(dir, F_OK) == 0 ? pid : 0;
+    return pid > 0 && alive(pid) ? pid : 0;
 }
 
-/* Runs "mono <ImagePath>" detached (fork, setsid, fork) and records the service's pid. */
+/* Runs "mono <ImagePath>" detached (fork, setsid, fork) and records the service's pid. As on
+   Windows, it returns once the service reports that it runs, and fails when the process ends
+   first (ERROR_PROCESS_ABORTED) or does not report within 30 s (ERROR_SERVICE_REQUEST_TIMEOUT). */
 int StartService(void *service, int argc, const char *argv)
 {
     handle_t *h = service;
@@ -209,7 +224,13 @@ int StartService(void *service, int argc, const char *argv)
     if (!f) return 0;
     fprintf(f, "%d\n", service_pid);
     fclose(f);
-    return 1;
+    for (int i = 0; i < 300; i++) {
+        if (access(started, F_OK) == 0) return 1;
+        if (!alive(service_pid)) { last_error = 1067; return 0; }
+        usleep(100000);
+    }
+    last_error = 1053;
+    return 0;
 }
 
 int DeleteService(void *service)

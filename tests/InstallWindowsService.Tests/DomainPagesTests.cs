@@ -32,9 +32,9 @@ namespace InstallWindowsService.Tests
         /// From the features page through the install folder, the Staff scope and the default
         /// data store to the account page.
         /// </summary>
-        public static Wizard WalkToAccountPage(string installFolder)
+        public static Wizard WalkToAccountPage(string installFolder, InstallMode mode = InstallMode.AdvanceSetup)
         {
-            Wizard wizard = new Wizard(InstallMode.AdvanceSetup, 1);
+            Wizard wizard = new Wizard(mode, 1);
             wizard.Next();
             Ui.Get<TextBox>(wizard.Page<SelectPathWindowsCtrl>("selectPathWindowsCtrl1"), "tbPath").Text = installFolder;
             wizard.Next();

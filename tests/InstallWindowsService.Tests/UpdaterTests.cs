@@ -29,6 +29,17 @@ namespace InstallWindowsService.Tests
         {
             Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
         }
+
+        /// <summary>
+        /// Stops the service if it runs and removes its record.
+        /// </summary>
+        public static void Remove()
+        {
+            ServiceController service = new ServiceController(Constants.ElreVanPasswordResetSuite);
+            service.Stop();
+            service.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, System.TimeSpan.FromSeconds(20));
+            new ServiceInstaller().UnInstallService(Constants.ElreVanPasswordResetSuite);
+        }
     }
 
     public class UpdaterStartTests
