@@ -52,6 +52,7 @@ namespace InstallWindowsService.Tests
             Assert.False(SecurityOperation.IsServiceInstalled("RuleTestSvc"));
             Assert.Equal(IntPtr.Zero, ServiceInstaller.OpenService(scm, "RuleTestSvc", 0x10000));
             ServiceInstaller.CloseServiceHandle(scm);
+            ServiceRecord.ForgetCachedKeys();
         }
     }
 }

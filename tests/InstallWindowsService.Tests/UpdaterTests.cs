@@ -39,6 +39,20 @@ namespace InstallWindowsService.Tests
             service.Stop();
             service.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, System.TimeSpan.FromSeconds(20));
             new ServiceInstaller().UnInstallService(Constants.ElreVanPasswordResetSuite);
+            ForgetCachedKeys();
+        }
+
+        /// <summary>
+        /// Mono keeps the registry keys it has read in memory; after the advapi32 stand-in, a
+        /// second writer, has changed them, this process must read them afresh.
+        /// </summary>
+        public static void ForgetCachedKeys()
+        {
+            System.Type handler = typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler");
+            foreach (string field in new[] { "key_to_handler", "dir_to_handler" })
+            {
+                ((System.Collections.Hashtable)handler.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            }
         }
     }
 
