@@ -143,6 +143,7 @@ namespace InstallWindowsService
             this.cbGroups.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbGroups.Location = new System.Drawing.Point(6, 27);
             this.cbGroups.Name = "cbGroups";
+            this.cbGroups.Sorted = true;
             this.cbGroups.Size = new System.Drawing.Size(340, 21);
             this.cbGroups.TabIndex = 1;
             // 

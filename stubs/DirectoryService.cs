@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ElreVan.DirectoryService
@@ -42,9 +43,11 @@ namespace ElreVan.DirectoryService
             using (DirectoryEntry domain = new DirectoryEntry(prefix + domainDN))
             using (DirectorySearcher searcher = new DirectorySearcher(domain, filter, new[] { "distinguishedName" }))
             {
-                foreach (SearchResult result in searcher.FindAll())
+                // In tree order: the domain first, each container before what it holds.
+                foreach (string dn in searcher.FindAll().Cast<SearchResult>()
+                    .Select(result => result.Properties["distinguishedName"][0].ToString())
+                    .OrderBy(dn => string.Join(",", dn.Split(',').Reverse()), StringComparer.OrdinalIgnoreCase))
                 {
-                    string dn = result.Properties["distinguishedName"][0].ToString();
                     lbEntries.Items.Add(dn);
                     paths.Add(prefix + dn);
                 }
