@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 
 namespace UserPasswordSelfServiceCommon
 {
@@ -51,7 +53,7 @@ namespace UserPasswordSelfServiceCommon
         /// </summary>
         public static string GetExecutingPath
         {
-            get { return AppDomain.CurrentDomain.BaseDirectory; }
+            get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
         }
 
         public static string GetCurrentMachineName()

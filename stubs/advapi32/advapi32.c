@@ -3,10 +3,11 @@
  * src/ServiceInstaller.cs and the LSA calls of DataManagement.SetLogOnAsAService.
  * A service is recorded as Windows does, under SYSTEM\ControlSet001\services\<name> in the Mono
  * registry ($MONO_REGISTRY_PATH/LocalMachine/..., values.xml); StartService runs
- * "mono <ImagePath>" detached and writes its pid into the key's folder, where the service writes
+ * "mono <ImagePath>" in a session of its own and writes its pid into the key's folder, where the service writes
  * "started" once it runs (SERVICE_STATUS_FILE). Account rights go to $MONO_REGISTRY_PATH/lsa-rights.
  * Build: gcc -shared -fPIC -o libadvapi32.so advapi32.c
  */
+#define _GNU_SOURCE
 #include <ctype.h>
 #include <errno.h>
 #include <fcntl.h>
@@ -14,8 +15,11 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <spawn.h>
 #include <sys/wait.h>
 #include <unistd.h>
+
+extern char **environ;
 
 #define ERROR_FILE_NOT_FOUND 2
 #define ERROR_SERVICE_ALREADY_RUNNING 1056
@@ -158,6 +162,7 @@ void *OpenService(void *scm, const char *name, int access)
 static int alive(int pid)
 {
     char file[64], stat[512];
+    waitpid(pid, NULL, WNOHANG);
     snprintf(file, sizeof file, "/proc/%d/stat", pid);
     FILE *f = fopen(file, "r");
     if (!f) return 0;
@@ -180,46 +185,50 @@ static int running_pid(handle_t *h)
     return pid > 0 && alive(pid) ? pid : 0;
 }
 
-/* Runs "mono <ImagePath>" detached (fork, setsid, fork) and records the service's pid. As on
-   Windows, it returns once the service reports that it runs, and fails when the process ends
-   first (ERROR_PROCESS_ABORTED) or does not report within 30 s (ERROR_SERVICE_REQUEST_TIMEOUT). */
+/* Runs "mono <ImagePath>" in a session of its own (posix_spawn, which unlike fork runs no
+   handlers of the Mono runtime that calls it) and records the service's pid. As on Windows, it
+   returns once the service reports that it runs, and fails when the process ends first
+   (ERROR_PROCESS_ABORTED) or does not report within 30 s (ERROR_SERVICE_REQUEST_TIMEOUT). */
 int StartService(void *service, int argc, const char *argv)
 {
     handle_t *h = service;
-    char pidfile[4200], started[4200];
-    int fds[2];
+    char pidfile[4200], started[4200], status_env[4300], dir[4096];
     if (!h) return 0;
     if (running_pid(h)) { last_error = ERROR_SERVICE_ALREADY_RUNNING; return 0; }
     if (access(h->image, R_OK) != 0) { last_error = ERROR_FILE_NOT_FOUND; return 0; }
     snprintf(pidfile, sizeof pidfile, "%s/pid", h->folder);
     snprintf(started, sizeof started, "%s/started", h->folder);
     unlink(started);
-    if (pipe(fds) != 0) return 0;
-    pid_t child = fork();
-    if (child == 0) {
-        setsid();
-        pid_t service_pid = fork();
-        if (service_pid == 0) {
-            close(fds[0]); close(fds[1]);
-            char dir[4096];
-            snprintf(dir, sizeof dir, "%s", h->image);
-            *strrchr(dir, '/') = 0;
-            if (chdir(dir) != 0) _exit(127);
-            setenv("SERVICE_STATUS_FILE", started, 1);
-            int null = open("/dev/null", 2);
-            dup2(null, 0); dup2(null, 1); dup2(null, 2);
-            execlp("mono", "mono", h->image, (char *)NULL);
-            _exit(127);
-        }
-        if (write(fds[1], &service_pid, sizeof service_pid) < 0) _exit(1);
-        _exit(0);
-    }
-    close(fds[1]);
+
+    int count = 0;
+    while (environ[count]) count++;
+    char **env = calloc(count + 2, sizeof(char *));
+    int n = 0;
+    for (int i = 0; i < count; i++)
+        if (strncmp(environ[i], "SERVICE_STATUS_FILE=", 20)) env[n++] = environ[i];
+    snprintf(status_env, sizeof status_env, "SERVICE_STATUS_FILE=%s", started);
+    env[n++] = status_env;
+    env[n] = NULL;
+
+    snprintf(dir, sizeof dir, "%s", h->image);
+    *strrchr(dir, '/') = 0;
+    posix_spawn_file_actions_t actions;
+    posix_spawn_file_actions_init(&actions);
+    posix_spawn_file_actions_addopen(&actions, 0, "/dev/null", O_RDONLY, 0);
+    posix_spawn_file_actions_addopen(&actions, 1, "/dev/null", O_WRONLY, 0);
+    posix_spawn_file_actions_addopen(&actions, 2, "/dev/null", O_WRONLY, 0);
+    posix_spawn_file_actions_addchdir_np(&actions, dir);
+    posix_spawnattr_t attributes;
+    posix_spawnattr_init(&attributes);
+    posix_spawnattr_setflags(&attributes, POSIX_SPAWN_SETSID);
+    char *args[] = { "mono", h->image, NULL };
     pid_t service_pid = 0;
-    if (read(fds[0], &service_pid, sizeof service_pid) != sizeof service_pid) service_pid = 0;
-    close(fds[0]);
-    waitpid(child, NULL, 0);
-    if (service_pid <= 0) return 0;
+    int failed = posix_spawnp(&service_pid, "mono", &actions, &attributes, args, env);
+    posix_spawn_file_actions_destroy(&actions);
+    posix_spawnattr_destroy(&attributes);
+    free(env);
+    if (failed) { last_error = failed; return 0; }
+
     FILE *f = fopen(pidfile, "w");
     if (!f) return 0;
     fprintf(f, "%d\n", service_pid);
@@ -237,9 +246,10 @@ int DeleteService(void *service)
 {
     handle_t *h = service;
     if (!h) return 0;
-    pid_t child = fork();
-    if (child == 0) { execlp("rm", "rm", "-rf", h->folder, (char *)NULL); _exit(127); }
+    char *args[] = { "rm", "-rf", h->folder, NULL };
+    pid_t child;
     int status = 0;
+    if (posix_spawnp(&child, "rm", NULL, NULL, args, environ) != 0) return 0;
     waitpid(child, &status, 0);
     return WIFEXITED(status) && WEXITSTATUS(status) == 0;
 }
