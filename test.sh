@@ -2,7 +2,6 @@
 # Builds everything and runs the tests under their own Xvfb, with the domain stand-in started;
 # prints "N passed, N failed" and exits non-zero on any failure.
 cd "$(dirname "$0")"
-. stubs/env.sh
 export MONO_REGISTRY_PATH="$PWD/.registry-tests"
 rm -rf "$MONO_REGISTRY_PATH"
 . stubs/env.sh

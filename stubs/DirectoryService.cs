@@ -39,7 +39,7 @@ namespace ElreVan.DirectoryService
             {
                 domainDN = rootDse.Properties["defaultNamingContext"].Value.ToString();
             }
-            string prefix = "LDAP://" + domainDN.Replace("DC=", "").Replace(",", ".") + "/";
+            string prefix = "LDAP://" + ElreVan.Utilities.ActiveDirectoryUtility.GetDomainNameFromDN(domainDN) + "/";
             using (DirectoryEntry domain = new DirectoryEntry(prefix + domainDN))
             using (DirectorySearcher searcher = new DirectorySearcher(domain, filter, new[] { "distinguishedName" }))
             {
