@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using UserPasswordSelfServiceCommon;
 using Xunit;
 
@@ -6,6 +8,27 @@ namespace InstallWindowsService.Tests
 {
     public class FeaturesAndFolderTests
     {
+        [Fact]
+        public void AdvanceSetupWithoutDotNet35ShowsTheMessageAndCloses()
+        {
+            const string ndp = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v3.5";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ndp))
+                key.SetValue("Install", 0);
+            Wizard wizard = null;
+            try
+            {
+                string shown = Ui.Run(() => wizard = new Wizard(InstallMode.AdvanceSetup, 1)).FirstOrDefault();
+                Assert.Equal(Constants.dotNet3pt5NotFound, shown);
+                Assert.False(wizard.Form.Visible);
+            }
+            finally
+            {
+                wizard?.Dispose();
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ndp))
+                    key.SetValue("Install", 1);
+            }
+        }
+
         [Theory]
         [InlineData(1, "cbSelfService")]
         [InlineData(2, "cbHelpDesk")]
