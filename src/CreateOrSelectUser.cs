@@ -267,9 +267,8 @@ namespace InstallWindowsService
                 string userName = DataManagement.GetAttributeValue(objectPicker.SelectedObject[0].ADsPath, ElreVan.Utilities.Constants.samAccountName);
 
                 // The "log on as a service" right is granted as soon as a user is picked, before
-                // validation or before the password is typed. domainName here is the value last
-                // set by InitializeUserContainer or btBrowseScope_Click, not one derived from the
-                // picked user.
+                // validation or before the password is typed, in the picked user's domain.
+                domainName = ActiveDirectoryUtility.GetDomainNameFromDN(ActiveDirectoryUtility.GetDNFromLDAPPath(selectedUserADSPath, null, null));
                 DataManagement.SetLogOnAsAService(domainName, userName);
 
                 tbUserName.Text = userName;
@@ -293,7 +292,8 @@ namespace InstallWindowsService
             tbRoot.Tag = adispath;
             // The box shows the container's distinguishedName, and the Tag keeps the ADsPath that
             // GetCreateRootADsPath returns.
-            tbRoot.Text = new DirectoryEntry(adispath).Properties[ElreVan.Utilities.Constants.distinguishedName].Value.ToString();
+            using (DirectoryEntry container = new DirectoryEntry(adispath))
+                tbRoot.Text = container.Properties[ElreVan.Utilities.Constants.distinguishedName].Value.ToString();
             Tracer.LogExit();
         }
 

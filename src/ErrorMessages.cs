@@ -29,6 +29,7 @@ namespace InstallWindowsService
         public static readonly string startService = "Khởi động dịch vụ";
         public static readonly string savingSettings = "Lưu thiết lập dịch vụ";
         public static readonly string noDataStorePath = "Chưa chỉ định đường dẫn tập tin XML lưu trữ dữ liệu!";
+        public static readonly string serverSettingsNotCreated = "Không tạo được tập tin thiết lập máy chủ!";
         // Wizard step titles.
         public static readonly string selectElreVanTools = "Chọn chức năng cài đặt";
         public static readonly string selectPermissionPath = "Chọn thư mục cài đặt";

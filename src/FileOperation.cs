@@ -46,17 +46,17 @@ namespace InstallWindowsService
         /// <param name="sourcePath">Source path.</param>
         /// <param name="destinationPath">Destination path.</param>
         /// <param name="overwriteexisting">if set to <c>true</c> [overwriteexisting].</param>
-        public static bool CopyDirectory(String sourcePath, String destinationPath, bool overwriteexisting)
+        /// <param name="subFolder">set by the recursion, whose destination already lies inside the Constants.WindowsServiceFiles folder.</param>
+        public static bool CopyDirectory(String sourcePath, String destinationPath, bool overwriteexisting, bool subFolder = false)
         {
             Tracer.LogEntrace(sourcePath, destinationPath);            
 
-            bool ret = false;
+            // A missing source folder copies nothing and still returns true.
+            bool ret = true;
             try
             {
-                // Each recursive call appends this folder name again, so every subfolder's
-                // contents land one level deeper, inside its own copy of the
-                // Constants.WindowsServiceFiles folder.
-                destinationPath = Path.Combine(destinationPath, Constants.WindowsServiceFiles);
+                if (!subFolder)
+                    destinationPath = Path.Combine(destinationPath, Constants.WindowsServiceFiles);
             
                 string sep = Path.DirectorySeparatorChar.ToString();
                 // Both paths end in a separator because file and folder names are joined with
@@ -79,13 +79,10 @@ namespace InstallWindowsService
                     foreach (string drs in Directory.GetDirectories(sourcePath))
                     {
                         DirectoryInfo drinfo = new DirectoryInfo(drs);
-                        if (CopyDirectory(drs, destinationPath + drinfo.Name, overwriteexisting) == false)
+                        if (CopyDirectory(drs, destinationPath + drinfo.Name, overwriteexisting, true) == false)
                             ret = false;
                     }
                 }
-                // This is also reached when the source folder does not exist, so a missing source
-                // still returns true.
-                ret = true;
             }
 
             catch (Exception ex)
@@ -99,24 +96,31 @@ namespace InstallWindowsService
             return ret;
         }
 
-        public static void CreateXML(string pathToSave, string scopeLdap, string value)
+        /// <summary>
+        /// Writes ServerSettings.xml; false when it could not be written.
+        /// </summary>
+        public static bool CreateXML(string pathToSave, string scopeLdap, string value)
         {
             Tracer.LogEntrace(pathToSave, scopeLdap, value);            
           
+            bool created = false;
             try
             {
                 // Writes a single root element whose attributes hold the scope, its GUID and its
                 // last-changed time.
                 XElement serverSettings = new XElement("ServerSettings");
-                DirectoryEntry entry = new DirectoryEntry(scopeLdap);
-                var objectGUID = entry.Properties["objectGUID"].Value as byte[];
-                // The Guid constructor needs exactly 16 bytes. A missing objectGUID or bind
-                // failure throws, and no settings file is written.
-                var guid = new Guid(objectGUID);
-                // The whenChanged value is turned into text with the current culture's date
-                // format, so readers must parse it the same way.
-                serverSettings.Add(new XAttribute(@UserPasswordSelfServiceCommon.Constants.Scope, value), new XAttribute("id", guid.ToString()), new XAttribute("Timestamp", entry.Properties["whenChanged"].Value.ToString()));
+                using (DirectoryEntry entry = new DirectoryEntry(scopeLdap))
+                {
+                    var objectGUID = entry.Properties["objectGUID"].Value as byte[];
+                    // The Guid constructor needs exactly 16 bytes. A missing objectGUID or bind
+                    // failure throws, and no settings file is written.
+                    var guid = new Guid(objectGUID);
+                    // The whenChanged value is turned into text with the current culture's date
+                    // format, so readers must parse it the same way.
+                    serverSettings.Add(new XAttribute(@UserPasswordSelfServiceCommon.Constants.Scope, value), new XAttribute("id", guid.ToString()), new XAttribute("Timestamp", entry.Properties["whenChanged"].Value.ToString()));
+                }
                 serverSettings.Save(Path.Combine(pathToSave, Constants.ServerSettingsXml));
+                created = true;
             }
             catch (Exception ex)
             {
@@ -125,7 +129,8 @@ namespace InstallWindowsService
                 Tracer.Log(ex.Message);
             }
 
-            Tracer.LogExit();
+            Tracer.LogExit(created);
+            return created;
         }
     }
 }

@@ -37,6 +37,7 @@ namespace InstallWindowsService
                 {
                     MessageBox.Show(Constants.dotNet3pt5NotFound, Constants.JprsPreRequisites, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     this.Close();
+                    return;
                 }
                 // An existing service only produces a warning, and loading carries on.
                 if (SecurityOperation.IsServiceInstalled(Constants.ElreVanPasswordResetSuite) == true)
@@ -49,6 +50,7 @@ namespace InstallWindowsService
                     MessageBox.Show(Constants.NoActiveDirectory, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     Tracer.LogExit(new Object[] { "No Domain" });
                     this.Close();
+                    return;
                 }
                 
             }

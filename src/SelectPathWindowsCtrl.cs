@@ -58,12 +58,14 @@ namespace InstallWindowsService
         private void btBrowse_Click(object sender, EventArgs e)
         {
             Tracer.LogEntrace();
-            FolderBrowserDialog fbd = new FolderBrowserDialog();
-            fbd.ShowDialog();
-            //Kiem tra co chon thu muc hay chua?
-            if (!string.IsNullOrEmpty(fbd.SelectedPath))
-            {                
-                this.tbPath.Text = fbd.SelectedPath;
+            using (FolderBrowserDialog fbd = new FolderBrowserDialog())
+            {
+                fbd.ShowDialog();
+                //Kiem tra co chon thu muc hay chua?
+                if (!string.IsNullOrEmpty(fbd.SelectedPath))
+                {                
+                    this.tbPath.Text = fbd.SelectedPath;
+                }
             }
             Tracer.LogExit();
         }

@@ -35,9 +35,12 @@ namespace InstallWindowsService
             InitializeComponent();
             try
             {
-                DirectoryEntry deDomain = System.DirectoryServices.ActiveDirectory.Domain.GetCurrentDomain().GetDirectoryEntry();
-                tbScope.Tag = deDomain.Path;
-                tbScope.Text = deDomain.Properties["distinguishedName"].Value.ToString();
+                using (System.DirectoryServices.ActiveDirectory.Domain domain = System.DirectoryServices.ActiveDirectory.Domain.GetCurrentDomain())
+                using (DirectoryEntry deDomain = domain.GetDirectoryEntry())
+                {
+                    tbScope.Tag = deDomain.Path;
+                    tbScope.Text = deDomain.Properties["distinguishedName"].Value.ToString();
+                }
 
                 
             }
@@ -72,8 +75,8 @@ namespace InstallWindowsService
                 {
                     // Tag keeps the LDAP path the service uses, while Text shows only the DN.
                     tbScope.Tag = AdPath;
-                    DirectoryEntry de = new DirectoryEntry(AdPath);
-                    tbScope.Text = de.Properties["distinguishedName"].Value.ToString();
+                    using (DirectoryEntry de = new DirectoryEntry(AdPath))
+                        tbScope.Text = de.Properties["distinguishedName"].Value.ToString();
                 }
                 else
                 {

@@ -91,13 +91,13 @@ namespace InstallWindowsService
                 // Null machine and database names open the local SCM's active database, asking
                 // only for the right to create services.
                 IntPtr sc_handle = OpenSCManager(null, null, SC_MANAGER_CREATE_SERVICE);
-                if (sc_handle.ToInt32() != 0)
+                if (sc_handle != IntPtr.Zero)
                 {
                     // Null load order group and dependencies mean none; userName and password
                     // become the service's logon account.
                     IntPtr sv_handle = CreateService(sc_handle, svcName, svcDispName, SERVICE_ALL_ACCESS, SERVICE_WIN32_OWN_PROCESS,
                         SERVICE_START_TYPE_AUTO_START, SERVICE_ERROR_NORMAL, svcPath, null, 0, null, userName, password);
-                    if (sv_handle.ToInt32() == 0)
+                    if (sv_handle == IntPtr.Zero)
                     {
                         CloseServiceHandle(sc_handle);
                         Tracer.LogExit(new Object[] { false });
@@ -113,12 +113,14 @@ namespace InstallWindowsService
 
                         Marshal.StructureToPtr(pSvcDesc, pOpt, false);
 
-                        if (!ChangeServiceConfig2(sv_handle, 1, pOpt))
-                            Marshal.FreeHGlobal(pOpt);
+                        ChangeServiceConfig2(sv_handle, 1, pOpt);
+                        Marshal.DestroyStructure(pOpt, typeof(Service_Config_Description));
+                        Marshal.FreeHGlobal(pOpt);
 
                         // No start arguments are passed to the service.
                         int iRet = StartService(sv_handle, 0, null);
                         GetLastError();
+                        CloseServiceHandle(sv_handle);
                         if (iRet == 0)
                         {
                             Tracer.Log("Failed to start service.", new Object[0]);
@@ -157,15 +159,16 @@ namespace InstallWindowsService
             int GENERIC_WRITE = 0x40000000;
             IntPtr sc_hndl = OpenSCManager(null, null, GENERIC_WRITE);
 
-            if (sc_hndl.ToInt32() != 0)
+            if (sc_hndl != IntPtr.Zero)
             {
                 // DELETE is the only access right DeleteService needs.
                 int DELETE = 0x10000;
                 IntPtr svc_hndl = OpenService(sc_hndl, svcName, DELETE);
 
-                if (svc_hndl.ToInt32() != 0)
+                if (svc_hndl != IntPtr.Zero)
                 {
                     int i = DeleteService(svc_hndl);
+                    CloseServiceHandle(svc_hndl);
                     if (i != 0)
                     {
                         CloseServiceHandle(sc_hndl);
@@ -181,6 +184,7 @@ namespace InstallWindowsService
                 }
                 else
                 {
+                    CloseServiceHandle(sc_hndl);
                     Tracer.LogExit(new object[] { false });
                     return false;
                 }

@@ -7,6 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -19,9 +20,10 @@ namespace InstallWindowsService
     {
         private static readonly string xmlFile = "version.xml";
         private static readonly string alreadyUpdated = "WindowsServices already updated";
+        private static readonly string notInstalled = "WindowsServices not installed";
         private static readonly string updationCompleted = "WindowsServices updation completed.";
         private static readonly String imagePath = @"ImagePath";
-        private static readonly String serviceKey = @"SYSTEM\ControlSet001\services";
+        private static readonly String serviceKey = @"SYSTEM\CurrentControlSet\services";
         private static readonly String stopService = @"InstallWindowsService.Steps.STOPSERVICE";
         private string getBackupDirPath = string.Empty;
         private string installationPath = string.Empty;
@@ -201,13 +203,19 @@ namespace InstallWindowsService
             Tracer.LogEntrace();
 
             string imagePathValue = string.Empty;
-            RegistryKey currentRKey = Registry.LocalMachine.OpenSubKey(serviceKey);
-            if (currentRKey != null)
+            using (RegistryKey currentRKey = Registry.LocalMachine.OpenSubKey(serviceKey))
+            using (RegistryKey serviceRKey = currentRKey?.OpenSubKey(Constants.ElreVanPasswordResetSuite))
             {
-                //fetch the ImagePath of JPRS Windows Service from registry
-                imagePathValue = currentRKey.OpenSubKey(Constants.ElreVanPasswordResetSuite).GetValue(imagePath).ToString();
+                if (serviceRKey != null)
+                {
+                    //fetch the ImagePath of JPRS Windows Service from registry, without the quotes or arguments it may have
+                    imagePathValue = serviceRKey.GetValue(imagePath).ToString();
+                    Match exePath = Regex.Match(imagePathValue, @"^""?(.+?\.exe)(""|\s|$)", RegexOptions.IgnoreCase);
+                    if (exePath.Success)
+                        imagePathValue = exePath.Groups[1].Value;
+                    installationPath = Path.GetDirectoryName(imagePathValue);
+                }
             }
-            installationPath = Path.GetDirectoryName(imagePathValue);
 
             Tracer.LogExit(imagePathValue);
 
@@ -288,8 +296,15 @@ namespace InstallWindowsService
 
             //Get the Execution Path of the Service.
             string executingPath = GetServiceExecutingPath();
-            //Verify the service version.
-            Initialize(executingPath);
+            //Verify the service version, unless the service is not registered.
+            if (executingPath.Length == 0)
+            {
+                lbMessage.Text = notInstalled;
+                btCancel.Visible = false;
+                btUpdate.Visible = false;
+            }
+            else
+                Initialize(executingPath);
 
             //Hide the ProgressWindow
             progressWindow1.Visible = false;
@@ -355,17 +370,19 @@ namespace InstallWindowsService
             bool isStopped = false;
             try
             {
-                ServiceController jprs = new ServiceController(Constants.ElreVanPasswordResetSuite);
-                //If the Service is currently Running State.
-                if (jprs.Status == ServiceControllerStatus.Running)
+                using (ServiceController jprs = new ServiceController(Constants.ElreVanPasswordResetSuite))
                 {
-                    //Stop the Service.
-                    jprs.Stop();
-                    //Let 3 Minutes wait for Stopping of the Service.
-                    jprs.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 3, 0));
+                    //If the Service is currently Running State.
+                    if (jprs.Status == ServiceControllerStatus.Running)
+                    {
+                        //Stop the Service.
+                        jprs.Stop();
+                        //Let 3 Minutes wait for Stopping of the Service.
+                        jprs.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 3, 0));
+                    }
+                    //isStopped returns whether the Service has been Stopped.
+                    isStopped = jprs.Status == ServiceControllerStatus.Stopped;
                 }
-                //isStopped returns whether the Service has been Stopped.
-                isStopped = jprs.Status == ServiceControllerStatus.Stopped;
             }
             catch (Exception ex)
             {
@@ -386,9 +403,7 @@ namespace InstallWindowsService
                 if (Directory.Exists(GetBackupDirPath))
                     Directory.Delete(GetBackupDirPath, true);
                 //Copy the Current installation to backup folder.
-                FileUtil.CopyDirectory(installationPath, GetBackupDirPath, true);
-
-                isSuccess = true;
+                isSuccess = FileUtil.CopyDirectory(installationPath, GetBackupDirPath, true);
             }
             catch (Exception ex)
             {
@@ -422,16 +437,16 @@ namespace InstallWindowsService
         {
             Tracer.LogEntrace();
 
-            bool isSuccess = false;
+            bool isSuccess = true;
             try
             {
                 string backupTemplatesDir = Path.Combine(GetBackupDirPath, "Templates");
                 if (Directory.Exists(backupTemplatesDir))
-                    isSuccess = FileUtil.CopyDirectory(backupTemplatesDir, Path.Combine(installationPath, "Templates"), true, true);
+                    isSuccess &= FileUtil.CopyDirectory(backupTemplatesDir, Path.Combine(installationPath, "Templates"), true, true);
 
                 string backupLogDir = Path.Combine(GetBackupDirPath, "Logs");
                 if (Directory.Exists(backupLogDir))
-                    isSuccess = FileUtil.CopyDirectory(backupLogDir, Path.Combine(installationPath, "Logs"), true, true);
+                    isSuccess &= FileUtil.CopyDirectory(backupLogDir, Path.Combine(installationPath, "Logs"), true, true);
 
                 foreach (string file in Directory.GetFiles(GetBackupDirPath, "*"))
                 {
@@ -453,6 +468,7 @@ namespace InstallWindowsService
             catch (Exception ex)
             {
                 Tracer.LogException(ex);
+                isSuccess = false;
             }
 
             Tracer.LogExit(isSuccess);
@@ -468,17 +484,19 @@ namespace InstallWindowsService
             bool isStarted = false;
             try
             {
-                ServiceController jprs = new ServiceController(Constants.ElreVanPasswordResetSuite);
-                //If the Service is not Running State.
-                if (ServiceControllerStatus.Running != jprs.Status)
+                using (ServiceController jprs = new ServiceController(Constants.ElreVanPasswordResetSuite))
                 {
-                    //Start the Service.
-                    jprs.Start();
-                    //Let 3 Minutes wait for Start of the Service.
-                    jprs.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 3, 0));
+                    //If the Service is not Running State.
+                    if (ServiceControllerStatus.Running != jprs.Status)
+                    {
+                        //Start the Service.
+                        jprs.Start();
+                        //Let 3 Minutes wait for Start of the Service.
+                        jprs.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 3, 0));
+                    }
+                    //isStarted returns whether the Service has been started.
+                    isStarted = ServiceControllerStatus.Running == jprs.Status;
                 }
-                //isStarted returns whether the Service has been started.
-                isStarted = ServiceControllerStatus.Running == jprs.Status;
             }
             catch (Exception ex)
             {
@@ -600,8 +618,8 @@ namespace InstallWindowsService
                     break;
 
                 case UpdationSteps.CreateBackup:
-                    //Revert the Backup.
-                    RevertBackup();
+                    //Remove the incomplete Backup; the installation is untouched.
+                    RemoveBackup();
                     System.Threading.Thread.Sleep(600);
                     //Report the Error in Backup Creation.
                     this.Invoke(progressDelegate, packages + "CREATEBACKUP", stepIndex, false);

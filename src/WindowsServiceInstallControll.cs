@@ -790,7 +790,9 @@ namespace InstallWindowsService
                 //Create Permission File
                 Tracer.Log(ErrorMessages.tryingCreateXmlFile);
 
-                FileOperation.CreateXML(copyWindowsServicePath, scopeLdapPath, scope);
+                // The install goes on without ServerSettings.xml, but says so.
+                if (!FileOperation.CreateXML(copyWindowsServicePath, scopeLdapPath, scope))
+                    MessageBox.Show(ErrorMessages.serverSettingsNotCreated, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                 // Folder rights are set after CreateXML so that the permission file just written
                 // is covered. userName is the plain name, without the domain.
@@ -839,6 +841,7 @@ namespace InstallWindowsService
                         isStarted = false;
                         MessageBox.Show(Constants.ServiceStartError, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
+                    scd.Dispose();
 
                     if (isStarted)
                     {

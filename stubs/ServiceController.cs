@@ -8,7 +8,7 @@ using System.Threading;
 
 namespace InstallWindowsService
 {
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private readonly string name;
 
@@ -70,6 +70,13 @@ namespace InstallWindowsService
             string pid = ReadPid(Path.Combine(KeyFolder, "pid"));
             if (Alive(pid))
                 System.Diagnostics.Process.GetProcessById(int.Parse(pid)).Kill();
+        }
+
+        /// <summary>
+        /// Holds no handle: the records are read afresh on each call.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)

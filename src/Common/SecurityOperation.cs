@@ -16,7 +16,7 @@ namespace UserPasswordSelfServiceCommon
     /// </summary>
     public class SecurityOperation
     {
-        private static readonly string servicesKey = @"SYSTEM\ControlSet001\services\";
+        private static readonly string servicesKey = @"SYSTEM\CurrentControlSet\services\";
         // Control access right User-Force-Change-Password, and the lockoutTime attribute that
         // unlocking writes; both granted on user objects.
         private static readonly Guid resetPasswordRight = new Guid("00299570-246d-11d0-a768-00aa006e0529");

@@ -79,10 +79,13 @@ namespace InstallWindowsService.Tests
         {
             using (Wizard wizard = WalkToAccountPage(NewFolder()))
             {
+                // The right goes to the picked user's domain, not to that of the container last chosen.
+                string rightsFile = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "lsa-rights");
+                File.Delete(rightsFile);
+                wizard.Page<CreateOrSelectUser>("createOrSelectUser1").DomainName = "sales.example.org";
                 PickUser(wizard, "CN=alice," + StaffDN, "");
                 Assert.Equal("alice", wizard.Page<CreateOrSelectUser>("createOrSelectUser1").SelectedUserName);
-                string rights = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "lsa-rights"));
-                Assert.Contains("example.com\\alice\tSeServiceLogonRight", rights);
+                Assert.Equal("example.com\\alice\tSeServiceLogonRight\n", File.ReadAllText(rightsFile));
 
                 Assert.Equal(new[] { Constants.ErrMissingUserInfo }, wizard.Next());
                 wizard.Page<CreateOrSelectUser>("createOrSelectUser1").selectedUserPassword = "wrong";

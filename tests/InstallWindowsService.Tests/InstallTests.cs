@@ -47,6 +47,8 @@ namespace InstallWindowsService.Tests
                     List<string> texts = Install(wizard);
                     Assert.True(wizard.Form.IsDisposed);
                     Assert.Equal(successMessage, texts.Contains(ErrorMessages.installedSuccessfully));
+                    // Mono reads no binary objectGUID: the install goes on without ServerSettings.xml and says so.
+                    Assert.Equal(!File.Exists(Path.Combine(serviceFolder, Constants.ServerSettingsXml)), texts.Contains(ErrorMessages.serverSettingsNotCreated));
                 }
                 Assert.True(File.Exists(Path.Combine(serviceFolder, Constants.ElreVanPasswordSelfServiceExe)));
                 XElement record = XElement.Load(Path.Combine(Constants.GetExecutingPath, Constants.installationPathXml));

@@ -74,6 +74,29 @@ namespace InstallWindowsService.Tests
         }
 
         [Fact]
+        public void AFailedBackupKeepsTheInstalledFilesAndStartsTheOldService()
+        {
+            string serviceFolder = InstallRunningService();
+            string template = Path.Combine(serviceFolder, "Templates", "mail.txt");
+            try
+            {
+                // A template held open by another program cannot be backed up.
+                using (new FileStream(template, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.Contains("Updation has been failed at the current step. Reverting back to older version.", Update());
+                }
+                Assert.Equal("template", File.ReadAllText(template));
+                Assert.Contains("<!-- old -->", Config(serviceFolder));
+                Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(serviceFolder), Constants.backup)));
+                Assert.Equal(ServiceControllerStatus.Running, new ServiceController(Constants.ElreVanPasswordResetSuite).Status);
+            }
+            finally
+            {
+                ServiceRecord.Remove();
+            }
+        }
+
+        [Fact]
         public void AFailedStepPutsTheBackupBackAndStartsTheOldService()
         {
             string serviceFolder = InstallRunningService();
@@ -113,6 +136,12 @@ namespace InstallWindowsService.Tests
             Assert.True(FileUtil.CopyDirectory(source, target, true));
             Assert.Equal("new", File.ReadAllText(Path.Combine(target, "Logs", "Old", "a.log")));
             Assert.False(FileUtil.CopyDirectory(Path.Combine(root, "missing"), target, true));
+
+            // FileOperation's copy goes into the target's service files folder, subfolders once.
+            string serviceFiles = Path.Combine(target, Constants.WindowsServiceFiles);
+            Assert.True(FileOperation.CopyDirectory(source, target, true));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(serviceFiles, "Logs", "Old", "a.log")));
+            Assert.False(FileOperation.CopyDirectory(source, target, false));
             Directory.Delete(root, true);
         }
 

@@ -10,7 +10,7 @@ namespace InstallWindowsService.Tests
 {
     public static class ServiceRecord
     {
-        public static readonly string ServiceKey = @"SYSTEM\ControlSet001\services\" + Constants.ElreVanPasswordResetSuite;
+        public static readonly string ServiceKey = @"SYSTEM\CurrentControlSet\services\" + Constants.ElreVanPasswordResetSuite;
 
         /// <summary>
         /// Registers the service with its ImagePath in a copy of the given folder (as an install
@@ -88,10 +88,12 @@ namespace InstallWindowsService.Tests
             }
         }
 
-        [Fact]
-        public void AnOlderServiceIsOfferedTheUpdate()
+        [Theory]
+        [InlineData("{0}")]
+        [InlineData("\"{0}\" -service")]
+        public void AnOlderServiceIsOfferedTheUpdate(string imagePath)
         {
-            ServiceRecord.Register(Path.Combine(Constants.GetExecutingPath, Constants.WindowsServiceFiles, Constants.ElreVanPasswordSelfServiceExe));
+            ServiceRecord.Register(string.Format(imagePath, Path.Combine(Constants.GetExecutingPath, Constants.WindowsServiceFiles, Constants.ElreVanPasswordSelfServiceExe)));
             try
             {
                 using (WinServiceUpdation updater = Open())
@@ -103,6 +105,16 @@ namespace InstallWindowsService.Tests
             finally
             {
                 ServiceRecord.Unregister();
+            }
+        }
+
+        [Fact]
+        public void WithoutTheServiceRecordThereIsNothingToUpdate()
+        {
+            using (WinServiceUpdation updater = Open())
+            {
+                Assert.Equal("WindowsServices not installed", Ui.Get<Label>(updater, "lbMessage").Text);
+                Assert.False(Ui.Get<Button>(updater, "btUpdate").Visible);
             }
         }
     }
