@@ -208,7 +208,7 @@ namespace InstallWindowsService
             {
                 if (serviceRKey != null)
                 {
-                    //fetch the ImagePath of JPRS Windows Service from registry, without the quotes or arguments it may have
+                    //fetch the ImagePath of JPRS Windows Service from registry, less its quotes and arguments
                     imagePathValue = serviceRKey.GetValue(imagePath).ToString();
                     Match exePath = Regex.Match(imagePathValue, @"^""?(.+?\.exe)(""|\s|$)", RegexOptions.IgnoreCase);
                     if (exePath.Success)
