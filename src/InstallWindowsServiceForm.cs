@@ -29,7 +29,7 @@ namespace InstallWindowsService
         [MethodImpl(MethodImplOptions.NoInlining)] 
         private void InstallWindowsServiceForm_Load(object sender, EventArgs e)
         {
-            Tracer.LogEntrace(new object[] { mode });
+            Tracer.LogEntrace(mode);
             // Prerequisite checks run only in advanced setup.
             if (InstallMode.AdvanceSetup == mode)
             {
@@ -43,12 +43,12 @@ namespace InstallWindowsService
                 if (SecurityOperation.IsServiceInstalled(Constants.ElreVanPasswordResetSuite) == true)
                 {
                     MessageBox.Show(Constants.ServiceAlreadyInstalled, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                    Tracer.Log("Service already exists", new Object[0]);    
+                    Tracer.Log("Service already exists");    
                 }
                 if (false == SecurityOperation.IsDomainExist())
                 {
                     MessageBox.Show(Constants.NoActiveDirectory, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                    Tracer.LogExit(new Object[] { "No Domain" });
+                    Tracer.LogExit("No Domain");
                     this.Close();
                     return;
                 }
@@ -57,7 +57,7 @@ namespace InstallWindowsService
             // Runs after the checks, so the control receives the mode and feature code the caller
             // set.
             windowsServiceInstallControll1.Initialize(this.featuresCode,this.mode);
-            Tracer.LogExit(new Object[] { });
+            Tracer.LogExit();
         }
 
 

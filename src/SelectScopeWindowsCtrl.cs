@@ -31,7 +31,7 @@ namespace InstallWindowsService
         [MethodImpl(MethodImplOptions.NoInlining)] 
         public SelectScopeWindowsCtrl()
         {
-            Tracer.LogEntrace(new object[] { });
+            Tracer.LogEntrace();
             InitializeComponent();
             try
             {
@@ -48,7 +48,7 @@ namespace InstallWindowsService
             {
                 Tracer.LogException(ex);
             }
-            Tracer.LogExit(new object[] { });
+            Tracer.LogExit();
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace InstallWindowsService
         [MethodImpl(MethodImplOptions.NoInlining)] 
         private void btBrowse_Click(object sender, EventArgs e)
         {
-            Tracer.LogEntrace(new object[] { });
+            Tracer.LogEntrace();
 
             DsBrowseContainer ctrl = new DsBrowseContainer();
             string AdPath = ctrl.Browse(Constants.LDAP + Constants.RootDSE, "");
@@ -90,15 +90,15 @@ namespace InstallWindowsService
                  MessageBox.Show(Constants.WindowsServiceBaseDNButtonClickException, Constants.ElreVanPasswordResetSuite, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                  return;
             }
-            Tracer.LogExit(new object[] { });
+            Tracer.LogExit();
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)] 
         public string GetScope()
         {
-            Tracer.LogEntrace(new Object[] { });
-            Tracer.LogExit(new Object[] { this.tbScope.Text });
+            Tracer.LogEntrace();
+            Tracer.LogExit(this.tbScope.Text);
             return this.tbScope.Text;
         }
 
@@ -109,8 +109,8 @@ namespace InstallWindowsService
         [MethodImpl(MethodImplOptions.NoInlining)] 
         public string GetScopeLDAPPath()
         {
-            Tracer.LogEntrace(new Object[] { });
-            Tracer.LogExit(new Object[] { tbScope.Tag });
+            Tracer.LogEntrace();
+            Tracer.LogExit(tbScope.Tag);
             return this.tbScope.Tag == null ? string.Empty : this.tbScope.Tag.ToString();
         }
 
@@ -121,10 +121,10 @@ namespace InstallWindowsService
         [MethodImpl(MethodImplOptions.NoInlining)] 
         public bool validateScope()
         {
-            Tracer.LogEntrace(new Object[] { });
+            Tracer.LogEntrace();
             bool status = true;
             if (String.IsNullOrEmpty(GetScopeLDAPPath())) status = false;
-            Tracer.LogExit(new Object[] { status });
+            Tracer.LogExit(status);
             return status;
         }
 

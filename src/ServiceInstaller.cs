@@ -62,7 +62,7 @@ namespace InstallWindowsService
         public bool InstallService(string svcPath, string svcName, string svcDispName, string userName, string password, string description)
         {
             // The password is masked here so it never reaches the trace.
-            Tracer.LogEntrace(new Object[] {svcPath, svcName, svcDispName, userName, "********", description });
+            Tracer.LogEntrace(svcPath, svcName, svcDispName, userName, "********", description);
             #region Constants declaration.
             // These are the Win32 service API values and must match the native constants exactly.
             int SC_MANAGER_CREATE_SERVICE = 0x0002;
@@ -100,7 +100,7 @@ namespace InstallWindowsService
                     if (sv_handle == IntPtr.Zero)
                     {
                         CloseServiceHandle(sc_handle);
-                        Tracer.LogExit(new Object[] { false });
+                        Tracer.LogExit(false);
                         return false;
                     }
                     else
@@ -123,27 +123,27 @@ namespace InstallWindowsService
                         CloseServiceHandle(sv_handle);
                         if (iRet == 0)
                         {
-                            Tracer.Log("Failed to start service.", new Object[0]);
+                            Tracer.Log("Failed to start service.");
                             CloseServiceHandle(sc_handle);
-                            Tracer.LogExit(new Object[] { false });
+                            Tracer.LogExit(false);
                             return false;
                         }
                         CloseServiceHandle(sc_handle);
-                        Tracer.LogExit(new Object[] { true });
+                        Tracer.LogExit(true);
                         return true;
                     }
                 }
                 else
                 {
-                    Tracer.LogExit(new Object[] { false });
+                    Tracer.LogExit(false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 Tracer.LogException(ex);
-                Tracer.Log(ex.Message, new Object[0]);
-                Tracer.Log(ex.StackTrace, new Object[0]);
+                Tracer.Log(ex.Message);
+                Tracer.Log(ex.StackTrace);
                 throw ex;
             }
         }
@@ -155,7 +155,7 @@ namespace InstallWindowsService
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool UnInstallService(string svcName)
         {
-            Tracer.LogEntrace(new object[] { svcName });
+            Tracer.LogEntrace(svcName);
             int GENERIC_WRITE = 0x40000000;
             IntPtr sc_hndl = OpenSCManager(null, null, GENERIC_WRITE);
 
@@ -172,26 +172,26 @@ namespace InstallWindowsService
                     if (i != 0)
                     {
                         CloseServiceHandle(sc_hndl);
-                        Tracer.LogExit(new object[] { true });
+                        Tracer.LogExit(true);
                         return true;
                     }
                     else
                     {
                         CloseServiceHandle(sc_hndl);
-                        Tracer.LogExit(new object[] { false });
+                        Tracer.LogExit(false);
                         return false;
                     }
                 }
                 else
                 {
                     CloseServiceHandle(sc_hndl);
-                    Tracer.LogExit(new object[] { false });
+                    Tracer.LogExit(false);
                     return false;
                 }
             }
             else
             {
-                Tracer.LogExit(new object[] { false });
+                Tracer.LogExit(false);
                 return false;
             }
         }
