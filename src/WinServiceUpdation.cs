@@ -30,7 +30,7 @@ namespace InstallWindowsService
         private UpdateDelegate updateDelegate;
         private int stepIndex;
         private ProgressDelegate progressDelegate;
-        static readonly string packages = "InstallWindowsService.Steps.";
+        static readonly string stepPrefix = "InstallWindowsService.Steps.";
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Label lbMessage;
@@ -548,42 +548,42 @@ namespace InstallWindowsService
                     System.Threading.Thread.Sleep(600);
                     isSuccess = StopService();
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "CREATEBACKUP", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "CREATEBACKUP", stepIndex, true);
                     break;
                 case UpdationSteps.CreateBackup:
 
                     isSuccess = CreateBackup();
                     System.Threading.Thread.Sleep(600);
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "COPYNEWFILES", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "COPYNEWFILES", stepIndex, true);
                     break;
                 case UpdationSteps.CopyNewFiles:
 
                     isSuccess = CopyNewFiles();
                     System.Threading.Thread.Sleep(600);
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "RESTORESETTINGS", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "RESTORESETTINGS", stepIndex, true);
                     break;
                 case UpdationSteps.RestoreSettings:
 
                     isSuccess = RestoreSettings();
                     System.Threading.Thread.Sleep(600);
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "STARTSERVICE", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "STARTSERVICE", stepIndex, true);
                     break;
                 case UpdationSteps.StartService:
 
                     isSuccess = StartService(1);
                     System.Threading.Thread.Sleep(600);
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "CLEARBACKUP", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "CLEARBACKUP", stepIndex, true);
                     break;
                 case UpdationSteps.RemoveBackup:
 
                     isSuccess = RemoveBackup();
                     System.Threading.Thread.Sleep(600);
                     stepIndex++;
-                    this.Invoke(progressDelegate, packages + "COMPLETEUPDATION", stepIndex, true);
+                    this.Invoke(progressDelegate, stepPrefix + "COMPLETEUPDATION", stepIndex, true);
                     break;
             }
             Tracer.LogExit(isSuccess);
@@ -614,7 +614,7 @@ namespace InstallWindowsService
                     //Start the Service.
                     StartService(-1);
                     //Report the Error in Starting the Service.
-                    this.Invoke(progressDelegate, packages + "STARTSERVICE", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "STARTSERVICE", stepIndex, false);
                     break;
 
                 case UpdationSteps.CreateBackup:
@@ -622,43 +622,43 @@ namespace InstallWindowsService
                     RemoveBackup();
                     System.Threading.Thread.Sleep(600);
                     //Report the Error in Backup Creation.
-                    this.Invoke(progressDelegate, packages + "CREATEBACKUP", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "CREATEBACKUP", stepIndex, false);
                     stepIndex--;
                     RevertUpdation(UpdationSteps.StopService);
                     break;
 
                 case UpdationSteps.CopyNewFiles:
                     //Report the Error in Copying Files.
-                    this.Invoke(progressDelegate, packages + "COPYNEWFILES", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "COPYNEWFILES", stepIndex, false);
                     //Revert the Backup.
                     RevertBackup();
                     System.Threading.Thread.Sleep(600);
                     stepIndex--;
                     //Report the Error in Backup Creation.
-                    this.Invoke(progressDelegate, packages + "CREATEBACKUP", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "CREATEBACKUP", stepIndex, false);
                     stepIndex--;
                     System.Threading.Thread.Sleep(600);
                     RevertUpdation(UpdationSteps.StopService);
                     break;
                 case UpdationSteps.RestoreSettings:
 
-                    this.Invoke(progressDelegate, packages + "RESTORESETTINGS", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "RESTORESETTINGS", stepIndex, false);
                     stepIndex--;
                     System.Threading.Thread.Sleep(600);
                     //Revert the Backup.
                     RevertBackup();
                     //Report the Error in Backup Creation.
-                    this.Invoke(progressDelegate, packages + "CREATEBACKUP", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "CREATEBACKUP", stepIndex, false);
                     stepIndex--;
                     System.Threading.Thread.Sleep(600);
                     //Report the Error in Copying Files.
-                    this.Invoke(progressDelegate, packages + "COPYNEWFILES", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "COPYNEWFILES", stepIndex, false);
                     stepIndex--;
                     System.Threading.Thread.Sleep(600);
                     RevertUpdation(UpdationSteps.StopService);
                     break;
                 case UpdationSteps.StartService:
-                    this.Invoke(progressDelegate, packages + "STARTSERVICE", stepIndex, false);
+                    this.Invoke(progressDelegate, stepPrefix + "STARTSERVICE", stepIndex, false);
                     stepIndex--;
                     System.Threading.Thread.Sleep(600);
                     StopService();
@@ -667,7 +667,7 @@ namespace InstallWindowsService
                 case UpdationSteps.RemoveBackup:
                     break;
             }
-            this.Invoke(new EventHandler(delegate(object o2, EventArgs e2)
+            this.Invoke(new EventHandler(delegate(object o, EventArgs ev)
             {
                 progressWindow1.lbCurrentProgressText = "If you want to retry, close the update window and open the no install window, and run the update.\nPlease restart the server if the problem persists.";
                 progressWindow1.ProgressInstallSteps.Hide();
@@ -687,19 +687,19 @@ namespace InstallWindowsService
         {
             Tracer.LogEntrace();
 
-            bool isWindowsServiceUpdated = false;
+            bool isUpdateFailed = false;
             UpdationSteps currentStep = UpdationSteps.StopService;
             foreach (UpdationSteps updationStep in Enum.GetValues(typeof(UpdationSteps)))
             {
                 //Process Updation.
                 if (!UpdateJPRS(updationStep))
                 {
-                    isWindowsServiceUpdated = true;
+                    isUpdateFailed = true;
                     currentStep = updationStep;
                     break;
                 }
             }
-            if (isWindowsServiceUpdated)
+            if (isUpdateFailed)
             {
                 MessageBox.Show("Updation has been failed at the current step. Reverting back to older version.", "Updation Failed");
                 RevertUpdation(currentStep);
@@ -713,7 +713,7 @@ namespace InstallWindowsService
 
                 Tracer.Log("Installation path written in xml {0}", installationInformation.ToString());
 
-                this.Invoke(new EventHandler(delegate(object o3, EventArgs e3)
+                this.Invoke(new EventHandler(delegate(object o, EventArgs ev)
                 {
                     progressWindow1.lbCurrentProgressText = updationCompleted;
                     btCancel.Visible = false;
