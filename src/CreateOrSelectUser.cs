@@ -221,9 +221,7 @@ namespace InstallWindowsService
             // callers to read afterwards.
             if (!SecurityOperation.IsUserHaveRequiredPermissionToInstall(scopeToSetRights, selectedUserADSPath,ref missedPermissions))
             {
-                // This placeholder is replaced by the out argument, so the type test below sees
-                // whatever the grant call reports.
-                Exception executionException = new Exception();
+                Exception executionException;
                 if (!SecurityOperation.SetADPermissionToUser(selectedUserADSPath, scopeToSetRights, missedPermissions, out executionException))
                 {
                     if (executionException is DirectoryServicesCOMException)

@@ -117,7 +117,7 @@ namespace InstallWindowsService
                     var guid = new Guid(objectGUID);
                     // The whenChanged value is turned into text with the current culture's date
                     // format, so readers must parse it the same way.
-                    serverSettings.Add(new XAttribute(@UserPasswordSelfServiceCommon.Constants.Scope, value), new XAttribute("id", guid.ToString()), new XAttribute("Timestamp", entry.Properties["whenChanged"].Value.ToString()));
+                    serverSettings.Add(new XAttribute(Constants.Scope, value), new XAttribute("id", guid.ToString()), new XAttribute("Timestamp", entry.Properties["whenChanged"].Value.ToString()));
                 }
                 serverSettings.Save(Path.Combine(pathToSave, Constants.ServerSettingsXml));
                 created = true;
