@@ -282,8 +282,8 @@ namespace InstallWindowsService
         private void btBrowseScope_Click(object sender, EventArgs e)
         {
             Tracer.LogEntrace();
-            ElreVan.DirectoryService.DsBrowseContainer obs = new ElreVan.DirectoryService.DsBrowseContainer();
-            string adispath = obs.Browse(Constants.SelectTheContainerForUser, "");
+            ElreVan.DirectoryService.DsBrowseContainer containerBrowser = new ElreVan.DirectoryService.DsBrowseContainer();
+            string adispath = containerBrowser.Browse(Constants.SelectTheContainerForUser, "");
             // Picking a container moves domainName to that container's domain. Later calls that
             // read domainName, such as granting the service right, use it.
             domainName = ActiveDirectoryUtility.GetDomainNameFromDN(ActiveDirectoryUtility.GetDNFromLDAPPath(adispath, null, null));

@@ -65,13 +65,13 @@ namespace InstallWindowsService
             string AdPath = ctrl.Browse(Constants.LDAP + Constants.RootDSE, "");
             try
             {
-                string tempdn = ActiveDirectoryUtility.GetDomainDNFromThisDN(ActiveDirectoryUtility.GetDNFromLDAPPath(AdPath, null, null));
+                string selectedDomainDN = ActiveDirectoryUtility.GetDomainDNFromThisDN(ActiveDirectoryUtility.GetDNFromLDAPPath(AdPath, null, null));
                 // ComputerName gives this machine's DN, so its domain part identifies the local
                 // domain.
                 ADSystemInfoClass sysInfo = new ADSystemInfoClass();
                 string domainDN = ActiveDirectoryUtility.GetDomainDNFromThisDN(sysInfo.ComputerName);
 
-                if (String.Compare(tempdn, domainDN, true) == 0)
+                if (String.Compare(selectedDomainDN, domainDN, true) == 0)
                 {
                     // Tag keeps the LDAP path the service uses, while Text shows only the DN.
                     tbScope.Tag = AdPath;
